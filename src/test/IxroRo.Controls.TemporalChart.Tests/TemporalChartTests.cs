@@ -44,6 +44,24 @@ namespace IxroRo.Controls.Tests
         }
 
         [Fact]
+        public void DrawsADateTickUnderEachMondayPoint()
+        {
+            ChartLine line = Line(Color.Blue, new DateTime(2026, 11, 2), 10, new DateTime(2026, 11, 9), 95, new DateTime(2026, 11, 16), 40);
+            TemporalChart chart = Chart(640, 480, line);
+
+            using (Bitmap bitmap = Paint(chart))
+            {
+                foreach (ChartPoint point in line.Points)
+                {
+                    PointF place = Place(chart, point, new DateTime(2026, 11, 2), new DateTime(2026, 11, 23), 10, 95);
+                    int x = (int)Math.Round(place.X);
+                    int belowAxis = chart.Height - (int)Margin + 1;
+                    Assert.True(Find(bitmap, x - 1, belowAxis, x + 1, belowAxis + 1, c => c.R + c.G + c.B < 300), "date tick under " + point.Date.ToShortDateString());
+                }
+            }
+        }
+
+        [Fact]
         public void RepaintsWhenResized()
         {
             TemporalChart chart = Chart(640, 480, Line(Color.Blue, new DateTime(2026, 11, 2), 10));

@@ -303,9 +303,6 @@ namespace IxroRo.Controls
                 throw new Exception("Check min and max draw date compution");
             }
 
-            //add the weeks
-            datesSteps = datesSteps + 1;
-
             float yStepSize = (float)xLenght / (float)datesSteps;
 
             for (int i = 0; i <= datesSteps; i++)
