@@ -41,6 +41,15 @@ namespace IxroRo.Controls.Tests
                 Assert.True(Find(bitmap, 520, 25, 530, 80, c => c.ToArgb() == first.Color.ToArgb()), "first legend swatch");
                 Assert.True(Find(bitmap, 520, 25, 530, 80, c => c.ToArgb() == second.Color.ToArgb()), "second legend swatch");
             }
+
+            // one value: the scale spans a step above it, 120..121
+            TemporalChart single = Chart(640, 480, Line(Color.Blue, new DateTime(2026, 11, 4), 120));
+            using (Bitmap bitmap = Paint(single))
+            {
+                PointF place = Place(single, single.Lines[0].Points[0], new DateTime(2026, 11, 2), new DateTime(2026, 11, 9), 120, 121);
+                Assert.True(Near(bitmap, place, 2, c => c.R > 200 && c.G < 80 && c.B < 80), "red dot at " + place);
+                Assert.True(Find(bitmap, 300, (int)Margin - 1, 500, (int)Margin + 1, c => c.B > c.R + 20), "grid line at 121");
+            }
         }
 
         [Fact]

@@ -161,6 +161,11 @@ namespace IxroRo.Controls
                 _maxDrawValue = _maxValue;
             }
 
+            if (_maxDrawValue == _minDrawValue)
+            {
+                _maxDrawValue = _minDrawValue + _valueStep;
+            }
+
             _minDrawDate = FindMonday(_minDate.Date);
             _maxDrawDate = FindSunday(_maxDate.Date).AddDays(1);
 
