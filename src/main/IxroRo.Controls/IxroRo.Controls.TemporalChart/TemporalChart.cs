@@ -138,11 +138,11 @@ namespace IxroRo.Controls
 
             ComputeValuesStep();
 
-            int temp = _minValue % _valueStep;
+            int remainder = _minValue % _valueStep;
             int dv;
-            if (temp != 0)
+            if (remainder != 0)
             {
-                dv = temp > 0 ? temp : _valueStep - Math.Abs(temp);
+                dv = remainder > 0 ? remainder : _valueStep - Math.Abs(remainder);
                 _minDrawValue = _minValue - dv;
             }
             else
@@ -150,10 +150,10 @@ namespace IxroRo.Controls
                 _minDrawValue = _minValue;
             }
 
-            temp = _maxValue % _valueStep;
-            if (temp != 0)
+            remainder = _maxValue % _valueStep;
+            if (remainder != 0)
             {
-                dv = temp < 0 ? Math.Abs(temp) : _valueStep - temp;
+                dv = remainder < 0 ? Math.Abs(remainder) : _valueStep - remainder;
                 _maxDrawValue = _maxValue + dv;
             }
             else
@@ -184,20 +184,20 @@ namespace IxroRo.Controls
         {
             int finalValueStep = 0;
 
-            int PerfectStep = totalValues / _preferredValueStep;
-            int multiplier = ComputeMultiplier(PerfectStep);
+            int perfectStep = totalValues / _preferredValueStep;
+            int multiplier = ComputeMultiplier(perfectStep);
 
-            int tempDiff = Math.Abs(_valueStepPossibilities[0] * multiplier - PerfectStep);
+            int bestDiff = Math.Abs(_valueStepPossibilities[0] * multiplier - perfectStep);
             finalValueStep = _valueStepPossibilities[0] * multiplier;
 
             int curDiff;
             foreach (int step in _valueStepPossibilities)
             {
-                curDiff = Math.Abs(step * multiplier - PerfectStep);
-                if (curDiff < tempDiff)
+                curDiff = Math.Abs(step * multiplier - perfectStep);
+                if (curDiff < bestDiff)
                 {
                     finalValueStep = step * multiplier;
-                    tempDiff = curDiff;
+                    bestDiff = curDiff;
                 }
             }
 
@@ -258,16 +258,16 @@ namespace IxroRo.Controls
             int curLine = 0;
             int xSquarePositionText = 0;
             int ySquarePosition = 0;
-            Brush tempBrush;
+            Brush lineBrush;
             foreach (ChartLine line in _lines) 
             {
                 xSquarePositionText = xSquarePosition + padding;
                 ySquarePosition = curLine * legendHeight + padding + (int)_margin;
-                tempBrush = new SolidBrush(line.Color);
+                lineBrush = new SolidBrush(line.Color);
                 //Draw color square
-                g.FillRectangle(tempBrush, xSquarePositionText, ySquarePosition, _legendColorWidth, legendHeight - padding);
+                g.FillRectangle(lineBrush, xSquarePositionText, ySquarePosition, _legendColorWidth, legendHeight - padding);
                 //Draw Text
-                g.DrawString(line.Description, _legendFont, tempBrush, xSquarePositionText + _legendColorWidth + padding, ySquarePosition);
+                g.DrawString(line.Description, _legendFont, lineBrush, xSquarePositionText + _legendColorWidth + padding, ySquarePosition);
                 curLine++;
             }
 
@@ -308,13 +308,13 @@ namespace IxroRo.Controls
                 throw new Exception("Check min and max draw date compution");
             }
 
-            float yStepSize = (float)xLenght / (float)datesSteps;
+            float xStepSize = (float)xLenght / (float)datesSteps;
 
             for (int i = 0; i <= datesSteps; i++)
             {
 
                 DateTime pointDate = _minDrawDate.AddDays(i * 7);
-                float xPoint = i * yStepSize + (float)_margin ;
+                float xPoint = i * xStepSize + (float)_margin ;
                 string date = pointDate.ToShortDateString();
                 SizeF sizeStr = g.MeasureString(date, _headerFont);
                 g.DrawString(date, _headerFont, Brushes.Black, xPoint - sizeStr.Width / 2, this.Height - _margin + 3);
