@@ -219,16 +219,14 @@ namespace IxroRo.Controls
 
         private DateTime FindSunday(DateTime date)
         {
-            DateTime tempDate = date;
-            while (tempDate.DayOfWeek != DayOfWeek.Sunday) tempDate = tempDate.AddDays(1);
-            return tempDate;
+            while (date.DayOfWeek != DayOfWeek.Sunday) date = date.AddDays(1);
+            return date;
         }
 
         private DateTime FindMonday(DateTime date)
         {
-            DateTime tempDate = date;
-            while (tempDate.DayOfWeek != DayOfWeek.Monday) tempDate = tempDate.AddDays(-1);
-            return tempDate;
+            while (date.DayOfWeek != DayOfWeek.Monday) date = date.AddDays(-1);
+            return date;
         }
 
         private void Draw(Graphics g) 
@@ -314,7 +312,7 @@ namespace IxroRo.Controls
             {
 
                 DateTime pointDate = _minDrawDate.AddDays(i * 7);
-                float xPoint = i * xStepSize + (float)_margin ;
+                float xPoint = i * xStepSize + _margin;
                 string date = pointDate.ToShortDateString();
                 SizeF sizeStr = g.MeasureString(date, _headerFont);
                 g.DrawString(date, _headerFont, Brushes.Black, xPoint - sizeStr.Width / 2, this.Height - _margin + 3);
@@ -334,7 +332,7 @@ namespace IxroRo.Controls
             for (int i = 0; i <= valuesSteps; i++)
             {
                 int pointValue = _minDrawValue + i * _valueStep;
-                float yPoint = i * yStepSize + (float)_margin;
+                float yPoint = i * yStepSize + _margin;
                 yPoint = this.Height - yPoint;
                 g.SmoothingMode = SmoothingMode.Default;
                 string valueString = pointValue.ToString();
@@ -377,7 +375,7 @@ namespace IxroRo.Controls
                     }
                 }
 
-                Pen pen = new Pen(new SolidBrush(line.Color), 1); ;
+                Pen pen = new Pen(new SolidBrush(line.Color), 1);
                 g.DrawPath(pen, gPath);
             }
         }
@@ -395,13 +393,13 @@ namespace IxroRo.Controls
 
             float yPoint = yLenght * ((float)chartPoint.Value - (float)_minDrawValue) / valueRange ;
 
-            yPoint += (float)_margin;
+            yPoint += _margin;
             yPoint = this.Height - yPoint;
 
             long dateRange = _maxDrawDate.Ticks - _minDrawDate.Ticks;
             int xLenght = this.Width - _legendWidth - 10 - (int)_margin * 2;
             float xPoint = xLenght * ((float)chartPoint.Date.Ticks - (float)_minDrawDate.Ticks) / dateRange;
-            xPoint += (float)_margin;
+            xPoint += _margin;
 
             return new PointF(xPoint, yPoint);
         }
